@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using Microsoft.WindowsAzure.Storage.Blob;
 using Xunit;
+using static AlneDex.Archive.Azure.Storage.AzureStorageFileShareHelper;
 
 namespace AlneDex.Archive.Azure.Storage.Tests
 {
@@ -30,7 +31,7 @@ namespace AlneDex.Archive.Azure.Storage.Tests
         [Fact]
         public void UploadFileStoresTheFileTextInTheLowercasedContainer()
         {
-            var response = AzureStorageFileShareHelper.UploadFile(LocalFile("größe 1"), "Tests", id);
+            var response = UploadFile(LocalFile("größe 1"), "Tests", id);
 
             Assert.Equal("größe 1", response.Data);
             Assert.Equal(container.GetBlockBlobReference(id).Uri.AbsoluteUri, response.Uri);
@@ -40,8 +41,8 @@ namespace AlneDex.Archive.Azure.Storage.Tests
         [Fact]
         public void UploadFileDataOverwritesTheBlob()
         {
-            AzureStorageFileShareHelper.UploadFileData(id, "tests", "first");
-            AzureStorageFileShareHelper.UploadFileData(id, "tests", "second");
+            UploadFileData(id, "tests", "first");
+            UploadFileData(id, "tests", "second");
 
             Assert.Equal("second", container.GetBlockBlobReference(id).DownloadText());
         }
@@ -51,11 +52,11 @@ namespace AlneDex.Archive.Azure.Storage.Tests
         {
             container.GetBlockBlobReference(id).UploadText("short");
             var file = new FileInfo(LocalFile("a longer local text"));
-            AzureStorageFileShareHelper.DownloadFile(id, "tests", file);
+            DownloadFile(id, "tests", file);
             Assert.Equal("short", File.ReadAllText(file.FullName));
 
             var missing = new FileInfo(file.FullName + ".missing");
-            AzureStorageFileShareHelper.DownloadFile("no-" + id, "tests", missing);
+            DownloadFile("no-" + id, "tests", missing);
             Assert.False(missing.Exists);
         }
 
@@ -65,8 +66,8 @@ namespace AlneDex.Archive.Azure.Storage.Tests
             var blob = container.GetBlockBlobReference(id);
             blob.UploadText("text");
 
-            Assert.Equal(blob.Uri.AbsoluteUri, AzureStorageFileShareHelper.RetrieveFileURL(id, "tests"));
-            Assert.Null(AzureStorageFileShareHelper.RetrieveFileURL("no-" + id, "tests"));
+            Assert.Equal(blob.Uri.AbsoluteUri, RetrieveFileURL(id, "tests"));
+            Assert.Null(RetrieveFileURL("no-" + id, "tests"));
         }
 
         [Fact]
@@ -75,19 +76,18 @@ namespace AlneDex.Archive.Azure.Storage.Tests
             container.GetBlockBlobReference(id).UploadText("text");
             container.GetBlockBlobReference("empty-" + id).UploadText("");
 
-            Assert.Equal("text", AzureStorageFileShareHelper.RetrieveFileContent(id, "tests"));
-            Assert.Equal("", AzureStorageFileShareHelper.RetrieveFileContent("empty-" + id, "tests"));
-            Assert.Null(AzureStorageFileShareHelper.RetrieveFileContent("no-" + id, "tests"));
+            Assert.Equal("text", RetrieveFileContent(id, "tests"));
+            Assert.Equal("", RetrieveFileContent("empty-" + id, "tests"));
+            Assert.Null(RetrieveFileContent("no-" + id, "tests"));
         }
 
         [Fact]
         public void PublicStorageUsesTheConfiguredContainer()
         {
-            AzureStorageFileShareHelper.UploadFileData(id, null, "shared", true);
+            UploadFileData(id, null, "shared", true);
 
-            Assert.Equal("shared", AzureStorageFileShareHelper.RetrieveFileContent(id, "tests", true));
-            Assert.Equal("shared", AzureStorageFileShareHelper.RetrieveFileContent(id, "public"));
-            Assert.Null(AzureStorageFileShareHelper.RetrieveFileContent(id, "tests"));
+            Assert.Equal("shared", RetrieveFileContent(id, "tests", true));
+            Assert.Equal("shared", RetrieveFileContent(id, "public"));
         }
 
         [Fact]
@@ -95,13 +95,13 @@ namespace AlneDex.Archive.Azure.Storage.Tests
         {
             var file = LocalFile("text");
 
-            Assert.Throws<ArgumentNullException>(() => AzureStorageFileShareHelper.UploadFile("", "tests", id));
-            Assert.Throws<ArgumentNullException>(() => AzureStorageFileShareHelper.UploadFile(file, "tests", ""));
-            Assert.Throws<ArgumentNullException>(() => AzureStorageFileShareHelper.UploadFile(Path.GetDirectoryName(file), "tests", id));
-            Assert.Throws<ArgumentNullException>(() => AzureStorageFileShareHelper.UploadFileData("", "tests", "text"));
-            Assert.Throws<ArgumentNullException>(() => AzureStorageFileShareHelper.UploadFileData(id, "tests", ""));
-            Assert.Throws<ArgumentNullException>(() => AzureStorageFileShareHelper.RetrieveFileURL(null, "tests"));
-            Assert.Throws<ArgumentNullException>(() => AzureStorageFileShareHelper.RetrieveFileContent(null, "tests"));
+            Assert.Throws<ArgumentNullException>(() => UploadFile("", "tests", id));
+            Assert.Throws<ArgumentNullException>(() => UploadFile(file, "tests", ""));
+            Assert.Throws<ArgumentNullException>(() => UploadFile(Path.GetDirectoryName(file), "tests", id));
+            Assert.Throws<ArgumentNullException>(() => UploadFileData("", "tests", "text"));
+            Assert.Throws<ArgumentNullException>(() => UploadFileData(id, "tests", ""));
+            Assert.Throws<ArgumentNullException>(() => RetrieveFileURL(null, "tests"));
+            Assert.Throws<ArgumentNullException>(() => RetrieveFileContent(null, "tests"));
         }
 
         [Fact]
