@@ -20,10 +20,8 @@ namespace AlneDex.Archive.Azure.Storage
                 throw new ArgumentNullException("FileName isn't a file.");
 
             var blockBlob = GetCloudBlockBlob(fileId, containerName, publicStorage);
-            // The path itself is read next; the text read, not the path, is what gets uploaded.
-            var contents = fileName;
 
-            var data = File.ReadAllText(contents, Encoding.UTF8);
+            var data = File.ReadAllText(fileName, Encoding.UTF8);
 
             // Overwrites any existing blob with the same name in the container.
             blockBlob.UploadText(data);
