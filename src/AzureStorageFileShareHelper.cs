@@ -104,8 +104,7 @@ namespace AlneDex.Archive.Azure.Storage
             var cloudBlobContainer = cloudBlobClient.GetContainerReference(publicStorage ? ConfigurationManager.AppSettings.Get("BlobContainerReference") : containerName.ToLower());
 
             // Only builds a reference; no request is sent, so a missing blob is not detected here.
-            var blockBlob = cloudBlobContainer.GetBlockBlobReference(fileId);
-            return blockBlob;
+            return cloudBlobContainer.GetBlockBlobReference(fileId);
         }
     }
 }
